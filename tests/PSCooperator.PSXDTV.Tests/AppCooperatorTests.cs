@@ -16,7 +16,7 @@ namespace PSCooperator.PSXDTV.Tests
 {
     public class AppCooperatorTests
     {
-        internal const string KeyName = @"software\velromex\PureSpace\PureSpace TV";
+        const string KeyName = @"software\velromex\PureSpace\PureSpace TV";
         static readonly string binDir = AppDomain.CurrentDomain.BaseDirectory;
 
         static AppCooperatorTests()
@@ -71,7 +71,7 @@ namespace PSCooperator.PSXDTV.Tests
             {
                 // Mono names the stand-in's process after mono itself, so there it is found by its command line.
                 foreach (Process prc in Process.GetProcesses())
-                    if (prc.ProcessName == "PSXDTV" || prc.ProcessName.StartsWith("mono") && File.ReadAllText("/proc/" + prc.Id + "/cmdline").Contains("PSXDTV.exe"))
+                    if (prc.ProcessName == "PSXDTV" || prc.ProcessName.StartsWith("mono") && File.ReadAllText("/proc/" + prc.Id + "/cmdline").Contains(Path.Combine(binDir, "PSXDTV.exe")))
                         prc.Kill();
             }
         }
