@@ -79,9 +79,7 @@ namespace PSCooperator.PSXDTV.Tests
         [Fact]
         public void StartupWithoutAnInstalledPSXDTVThrowsFileNotFound()
         {
-            using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"software\velromex\PureSpace", true))
-                if (rk != null)
-                    rk.DeleteSubKeyTree("PureSpace TV");
+            Registry.LocalMachine.DeleteSubKeyTree(KeyName, false);
             FileNotFoundException ex = Assert.Throws<FileNotFoundException>(() => new AppCooperator().Startup(binDir, Bounds(0, 0, 640, 480, false)));
             Assert.Equal("application registry key open failed", ex.Message);
 
