@@ -4,7 +4,6 @@ using System.IO;
 using Microsoft.Win32;
 using System.Threading;
 using System.ServiceModel;
-using System.ServiceModel.Channels;
 
 using daldenia;
 using daldenia.PureSpace;
@@ -115,8 +114,7 @@ namespace daldenia.PureSpace.Cooperator
 
             try
             {
-                Binding b = new NetNamedPipeBinding();
-                cf = new ChannelFactory<ICooperationService>(b, @"net.pipe://localhost/velromex/PureSpace/PSXDTV/coop");
+                cf = new ChannelFactory<ICooperationService>(new NetNamedPipeBinding(), @"net.pipe://localhost/velromex/PureSpace/PSXDTV/coop");
                 cf.Open();
                 ICooperationService icoop = cf.CreateChannel();
 
