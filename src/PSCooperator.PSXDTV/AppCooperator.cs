@@ -197,7 +197,7 @@ namespace daldenia.PureSpace.Cooperator
                     if (ewh == null)
                         throw new ApplicationException(PSCooperator.PSXDTV.Properties.Resources.StartupTimeout);
 
-                    int i = 0;
+                    int i;
                     for (i = 90; i > 0; --i)
                     {
                         if (ewh.WaitOne(1000))
