@@ -23,7 +23,7 @@ namespace daldenia.PureSpace.Cooperator
         {
         }
 
-        #region IAppCooperator Members
+        #region IPSAppCooperator Members
 
         public Guid AppID
         {
